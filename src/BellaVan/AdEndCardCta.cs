@@ -1,0 +1,21 @@
+using SimpleJSON;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+
+namespace BellaVan
+{
+    /// <summary>
+    /// Holds the text and action of a single call-to-action entry, read from the "text" and
+    /// "action" keys of a JSON node.
+    /// </summary>
+    public class AdEndCardCTA
+    {
+        public AdEndCardCTA (JSONNode jNode)
+        {
+            this.text = (string) jNode ["text"];
+            this.action = (string) jNode ["action"];
+        }
+        public string text { get; set; }
+        public string action { get; set; }
+    }
+}
