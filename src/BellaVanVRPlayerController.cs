@@ -16,6 +16,9 @@ public class BellaVanVRPlayerController : MonoBehaviour {
     public event AdLoadedAction OnAdLoaded;
     public event ErrorAction OnError;
 
+    // Content, ad and impression API
+    public static string apiBaseUrl = "https://api.vrcontent.example/api/v2/";
+
     // Control
     public PlaybackControls3DController playbackControls3DController;
 
@@ -876,7 +879,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
 
         // Textures are reassigned every frame while playing, because the player's texture object
         // may change. Nothing is assigned after end, stop or error.
-        if (movieTexturePlayerCtrl.GetCurrentState() == IMovieTextureEngineState.END || movieTexturePlayerCtrl.GetCurrentState() == IMovieTextureEngineState.NONE || movieTexturePlayerCtrl.GetCurrentState() == IMovieTextureEngineState.ERROR) {
+        if (movieTexturePlayerCtrl.GetCurrentState() == IMovieTextureEngineState.END || movieTexturePlayerCtrl.GetCurrentState() == IMovieTextureEngineState.STOPPED || movieTexturePlayerCtrl.GetCurrentState() == IMovieTextureEngineState.ERROR) {
             // End or Stop
         }
         else {
@@ -1701,7 +1704,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
                 OnError(7, "Invalid Content Id");
             }
             else {
-                string url = "https://api.vrcontent.example/api/v2/content/" + contentId;
+                string url = apiBaseUrl + "content/" + contentId;
 
                 HttpRequestController httpRequestController = new HttpRequestController();
                 // A temporary GameObject runs the request coroutine because this class is not a
@@ -1839,7 +1842,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
             isAlreadyRequestTrackImpression = false;
 
             // Load json from api
-            string url = "https://api.vrcontent.example/api/v2/ad/" + adSpaceId;
+            string url = apiBaseUrl + "ad/" + adSpaceId;
 
             HttpRequestController httpRequestController = new HttpRequestController();
 
@@ -1896,7 +1899,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
             }
 
             // Check if it was sent to master server
-            string resultContensIm = HttpRequestController.HttpPost("https://api.vrcontent.example/api/v2/im/" + adSpaceId, postData, false);
+            string resultContensIm = HttpRequestController.HttpPost(apiBaseUrl + "im/" + adSpaceId, postData, false);
         }
         public delegate void LoadAction();
         public delegate void ErrorAction(int errorCode, string errorMessage);

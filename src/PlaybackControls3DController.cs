@@ -1,4 +1,5 @@
 using UnityEngine;
+using BellaVan;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -225,10 +225,9 @@ namespace BellaVan
                     videoUrl = node.InnerText;
                     tempWidthMax = width;
                 }
-                else if(tempWidthMax == 0)
+                else if(videoUrl == null)
                 {
                     videoUrl = node.InnerText;
-                    tempWidthMax = width;
                 }
             }
 
