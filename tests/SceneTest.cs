@@ -18,6 +18,7 @@ public abstract class SceneTest : IDisposable
 {
     protected static readonly ContentApiServer Server = StartServer();
     protected readonly GameObject appCamera, appCanvas;
+    readonly int firstRequest = Server.Requests.Count;
 
     static ContentApiServer StartServer()
     {
@@ -77,9 +78,10 @@ public abstract class SceneTest : IDisposable
         get { return UnityEngine.Object.FindObjectsOfType(typeof(BellaVanVRPlayerController)).Cast<BellaVanVRPlayerController>().Last(); }
     }
 
-    protected static int Hits(string path)
+    /// <summary>How many requests for the path the server had since the test began.</summary>
+    protected int Hits(string path)
     {
-        return Server.Requests.Count(r => r.Path == path);
+        return Server.Requests.Skip(firstRequest).Count(r => r.Path == path);
     }
 
     /// <summary>Turns the head (the camera wrapper) by pitch (down) and yaw (right).</summary>
