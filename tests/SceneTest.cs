@@ -22,6 +22,9 @@ public abstract class SceneTest : IDisposable
 
     static ContentApiServer StartServer()
     {
+        // The scripts block on some requests while others run in the background: enough threads
+        // that a request never waits for the pool to grow.
+        ThreadPool.SetMinThreads(32, 32);
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;

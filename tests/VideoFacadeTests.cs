@@ -7,7 +7,7 @@ public class VideoFacadeTests : SceneTest
     readonly List<string> events = new List<string>();
 
     /// <summary>The video facade over the engine adapter over the decoder, joined as the prefab joins them.</summary>
-    MovieTexturePlayerCtrl Player(out EasyMovieTextureMediaPlayerCtrl decoder)
+    MovieTexturePlayerCtrl Video(out EasyMovieTextureMediaPlayerCtrl decoder)
     {
         GameObject node = new GameObject("video");
         node.SetActive(false);
@@ -30,7 +30,7 @@ public class VideoFacadeTests : SceneTest
     public void PlaysALoadedFileToItsEnd()
     {
         EasyMovieTextureMediaPlayerCtrl decoder;
-        MovieTexturePlayerCtrl player = Player(out decoder);
+        MovieTexturePlayerCtrl player = Video(out decoder);
 
         player.Load("http://" + Host + "/media/101-720.mp4");
         Assert.Equal(IMovieTextureEngineState.NOT_READY, player.GetCurrentState());
@@ -68,7 +68,7 @@ public class VideoFacadeTests : SceneTest
     public void VolumeIsClampedSentAsAFractionAndKeptForTheNextPlayer()
     {
         EasyMovieTextureMediaPlayerCtrl decoder;
-        MovieTexturePlayerCtrl player = Player(out decoder);
+        MovieTexturePlayerCtrl player = Video(out decoder);
         Assert.Equal(5, player.Volume);
         Assert.Equal(0.5f, decoder.volume);
 
@@ -85,7 +85,7 @@ public class VideoFacadeTests : SceneTest
         player.Volume = 3;
 
         EasyMovieTextureMediaPlayerCtrl nextDecoder;
-        MovieTexturePlayerCtrl next = Player(out nextDecoder);
+        MovieTexturePlayerCtrl next = Video(out nextDecoder);
         Assert.Equal(3, next.Volume);
         Assert.Equal(0.3f, nextDecoder.volume, 5);
     }
@@ -94,7 +94,7 @@ public class VideoFacadeTests : SceneTest
     public void AMissingFileEndsInAnError()
     {
         EasyMovieTextureMediaPlayerCtrl decoder;
-        MovieTexturePlayerCtrl player = Player(out decoder);
+        MovieTexturePlayerCtrl player = Video(out decoder);
 
         player.Load("http://" + Host + "/media/missing.mp4");
         RunUntil(() => events.Count > 0);

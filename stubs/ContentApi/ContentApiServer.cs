@@ -54,8 +54,6 @@ namespace ContentApi
             });
         }
 
-        public void Stop() { listener.Close(); }
-
         void Serve(HttpListenerContext context)
         {
             HttpListenerRequest req = context.Request;

@@ -58,7 +58,8 @@ namespace UnityEngine
             Scene.objects.Add(this);
         }
 
-        internal GameObject(string name, bool inScene)
+        /// <summary>A game object with no components, outside the scene: the start of a copy.</summary>
+        internal GameObject(string name, bool bare)
         {
             this.name = name;
         }
