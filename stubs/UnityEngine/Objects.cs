@@ -121,7 +121,6 @@ namespace UnityEngine
         public Transform transform { get { return gameObject.transform; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
 
         /// <summary>A field-for-field copy on another game object, not yet awoken or started.</summary>
         internal virtual Component CopyTo(GameObject owner)
