@@ -66,12 +66,10 @@ namespace Example
             {
                 EngineHost.Step(FrameTime);
                 Thread.Sleep((int)(FrameTime * 1000));
+                if (Time.time < nextReport) continue;
+                nextReport += 1;
                 BellaVanVRPlayerController shown = UnityEngine.Object.FindObjectsOfType(typeof(BellaVanVRPlayerController)).Cast<BellaVanVRPlayerController>().LastOrDefault();
-                if (Time.time >= nextReport && shown != null)
-                {
-                    print("progress " + shown.ProgressText.text);
-                    nextReport += 1;
-                }
+                if (shown != null) print("progress " + shown.ProgressText.text);
             }
             if (!done && ad != null) ad.Unload();
             print(done ? "done" : "time limit reached");
