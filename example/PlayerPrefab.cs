@@ -42,6 +42,14 @@ namespace Example
             Nest(player, "endCardArea3D", "btnEndCardCTA3D", "btnEndCardNotNow3D", "btnEndCardCTA3DText", "endCardBannerImage3D");
             Nest(player, "endCardArea2D", "btnEndCardCTA", "btnEndCardNotNow", "btnEndCardCTAText", "endCardBannerImage2D");
             Nest(player, "world2D", "plane2DBackground", "plane2D", "btnSkipAd2D", "logoAd2DMode");
+            // The 2D screen at the worlds' scale, two units out and facing the eyes; the kit sizes the
+            // plane and sets the skip button's and logo's offsets, and the logo's depth, in front of it.
+            player.world2D.transform.localScale = new Vector3(100, 100, 100);
+            player.plane2D.transform.localPosition = new Vector3(0, 0, 0.021f);
+            player.plane2DBackground.transform.localPosition = new Vector3(0, 0, 0.022f);
+            player.plane2D.transform.localRotation = player.plane2DBackground.transform.localRotation = Quaternion.Euler(-90, 0, 0);
+            player.btnSkipAd2D.transform.localPosition = new Vector3(0, 0, 0.02f);
+            player.btnSkipAd2D.transform.localScale = new Vector3(0.004f, 0.004f, 0.0002f);
             player.dialog2DText.AddComponent<Text>();
             player.dialog3DText.AddComponent<TextMesh>();
             player.playerCanvas2D.AddComponent<RawImage>();

@@ -228,6 +228,17 @@ public class ControlsTests : SceneTest
         LookAt(Player.btnEndCardNotNow3D.transform.position);
         Run(1.7f);
         Assert.True(unloaded);
+
+        // A 2D ad in cardboard has only the 2D skip button, beside the screen.
+        VRAd vast = new VRAd(3);
+        vast.AdStatusChanged += () => { if (vast.IsReady()) vast.Show(true); };
+        vast.LoadAd();
+        RunUntil(() => vast.IsShowing());
+        RunUntil(() => Player.btnSkipAd2D.gameObject.activeSelf);
+        Assert.False(Player.playbackControls3DController.btnSkipAd.gameObject.activeSelf);
+        LookAt(Player.btnSkipAd2D.transform.position);
+        Run(1.7f);
+        Assert.True(vast.IsCompleted());
     }
 
     [Fact]
@@ -240,9 +251,15 @@ public class ControlsTests : SceneTest
         Assert.True(p.leftCam.gameObject.activeSelf);
         Assert.True(p.CardboardEnabled);
 
-        InputTracking.headRotation = Quaternion.Euler(35, 0, 0);
+        Look(35, 0);
         Run(0.6f);
         Assert.True(c.btnVrMenu.gameObject.activeSelf);
+        LookAt(c.btnVrMenu.transform.position);
+        Run(2);
+        Assert.True(c.activeButtonsGroup.activeSelf);
+        LookAt(c.btnPause.transform.position);
+        Run(1.7f);
+        Assert.Equal(IMovieTextureEngineState.PAUSED, State);
         InputTracking.headRotation = Quaternion.Euler(0, 60, 0);
         Run(0.6f);
         Assert.Equal(60, Yaw(c), 1);

@@ -87,10 +87,11 @@ public abstract class SceneTest : IDisposable
         return Server.Requests.Skip(firstRequest).Count(r => r.Path == path);
     }
 
-    /// <summary>Turns the head (the camera wrapper) by pitch (down) and yaw (right).</summary>
+    /// <summary>Turns the head (the camera wrapper, or the tracked pose of a VR device) by pitch (down) and yaw (right).</summary>
     protected static void Look(float pitch, float yaw)
     {
-        Player.bellavanVRCam.cameraWrapper.transform.rotation = Quaternion.Euler(pitch, yaw, 0);
+        if (UnityEngine.VR.VRSettings.loadedDeviceName != "") UnityEngine.VR.InputTracking.headRotation = Quaternion.Euler(pitch, yaw, 0);
+        else Player.bellavanVRCam.cameraWrapper.transform.rotation = Quaternion.Euler(pitch, yaw, 0);
     }
 
     /// <summary>Turns the head so that the main camera looks at a point.</summary>

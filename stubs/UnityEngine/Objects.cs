@@ -389,6 +389,10 @@ namespace UnityEngine
         {
             frame++;
             inFrame = true;
+            // With a VR device loaded, each camera that renders to an eye takes the head pose.
+            if (VR.VRSettings.loadedDeviceName != "")
+                foreach (Camera eye in Live().OfType<Camera>().Where(c => c.stereoTargetEye != StereoTargetEyeMask.None))
+                    eye.transform.localRotation = VR.InputTracking.GetLocalRotation(VR.VRNode.CenterEye);
             List<MonoBehaviour> live = Live().OfType<MonoBehaviour>().ToList();
             foreach (MonoBehaviour c in live)
                 if (!c.started && IsLive(c)) { c.started = true; Call(c, "Start"); }
