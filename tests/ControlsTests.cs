@@ -17,6 +17,15 @@ public class ControlsTests : SceneTest
         return Player;
     }
 
+    static VRAd ShownInCardboard(int adSpaceId)
+    {
+        VRAd ad = new VRAd(adSpaceId);
+        ad.AdStatusChanged += () => { if (ad.IsReady()) ad.Show(true); };
+        ad.LoadAd();
+        RunUntil(() => ad.IsShowing());
+        return ad;
+    }
+
     static int Position { get { return Player.movieTexturePlayerCtrl.GetSeekPosition(); } }
     static IMovieTextureEngineState State { get { return Player.movieTexturePlayerCtrl.GetCurrentState(); } }
     static float Yaw(Component c) { return c.transform.rotation.eulerAngles.y; }
@@ -205,12 +214,9 @@ public class ControlsTests : SceneTest
     [Fact]
     public void InAnAdTheGazeSkipLeadsToTheEndCard()
     {
-        VRAd ad = new VRAd(1);
-        ad.AdStatusChanged += () => { if (ad.IsReady()) ad.Show(true); };
+        VRAd ad = ShownInCardboard(1);
         bool unloaded = false;
         ad.OnUnloaded += () => unloaded = true;
-        ad.LoadAd();
-        RunUntil(() => ad.IsShowing());
         RunUntil(() => Position > 2500);
         PlaybackControls3DController c = Player.playbackControls3DController;
         Assert.False(c.btnSkipAd.gameObject.activeSelf);
@@ -230,10 +236,7 @@ public class ControlsTests : SceneTest
         Assert.True(unloaded);
 
         // A 2D ad in cardboard has only the 2D skip button, beside the screen.
-        VRAd vast = new VRAd(3);
-        vast.AdStatusChanged += () => { if (vast.IsReady()) vast.Show(true); };
-        vast.LoadAd();
-        RunUntil(() => vast.IsShowing());
+        VRAd vast = ShownInCardboard(3);
         RunUntil(() => Player.btnSkipAd2D.gameObject.activeSelf);
         Assert.False(Player.playbackControls3DController.btnSkipAd.gameObject.activeSelf);
         LookAt(Player.btnSkipAd2D.transform.position);

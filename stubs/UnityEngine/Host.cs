@@ -13,7 +13,7 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by scripts; the engine logs them and goes on with the frame.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
-        /// <summary>One frame: time advances, then Start, Update and the coroutines run.</summary>
+        /// <summary>One frame: time advances, eye cameras take the head pose of a loaded VR device, then Start, Update and the coroutines run.</summary>
         public static void Step(float deltaTime)
         {
             Time.deltaTime = deltaTime;
