@@ -81,10 +81,10 @@ public class BellaVanCameraController : MonoBehaviour
 				}
 				
 				float clcdpi = Screen.dpi;
-				// Converts pixels to inches via Screen.dpi. If dpi is 0, the sizes become
-				// infinite, the caps below apply, and both viewports get zero width.
-				float screenWidth = width / clcdpi;
-				float screenHeight = height / clcdpi;
+				// Converts pixels to inches via Screen.dpi. A dpi of 0 (unknown) gives sizes of 0,
+				// so the caps below do not apply.
+				float screenWidth = clcdpi > 0 ? width / clcdpi : 0;
+				float screenHeight = clcdpi > 0 ? height / clcdpi : 0;
 				float currentXRect = 0.5f;
 				// Limits the combined stereo area to 4.1 inches wide. Example: 1920 px at 400 dpi
 				// is 4.8 in, so currentXRect = 4.1/4.8/2 ≈ 0.427 per eye.

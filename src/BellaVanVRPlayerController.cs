@@ -426,6 +426,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
 
         switch (renderingType) {
             case BellaVan.RenderingType.Video360Mono:
+            case BellaVan.RenderingType.Video360Stereo:
                 leftWorld.SetActive(true);
                 rightWorld.SetActive(true);
 
@@ -435,6 +436,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
 				btnSkipAd2D.gameObject.SetActive(false);
                 break;
             case BellaVan.RenderingType.Video180Stereo:
+            case BellaVan.RenderingType.Video180Mono:
                 leftWorld.SetActive(true);
                 rightWorld.SetActive(true);
 
@@ -469,8 +471,11 @@ public class BellaVanVRPlayerController : MonoBehaviour {
     private void SetClippingByRenderingType() {
         GetWorldRenderer(out leftWorldRenderer, out rightWorldRenderer, out plane2DRenderer, out playerCanvas2DRawImage);
 
+        // Mono types give both eyes the whole frame; stereo types give each eye its half of the
+        // side-by-side frame.
         switch (renderingType) {
             case BellaVan.RenderingType.Video360Mono:
+            case BellaVan.RenderingType.Video180Mono:
                 leftWorldRenderer.material.SetFloat("_clipped", 0);
                 leftWorldRenderer.material.SetFloat("_clipUVMinX", 0);
                 leftWorldRenderer.material.SetFloat("_clipUVMaxX", 1);
@@ -484,6 +489,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
                 rightWorldRenderer.material.SetFloat("_offsetX", 0.25f);
                 break;
             case BellaVan.RenderingType.Video180Stereo:
+            case BellaVan.RenderingType.Video360Stereo:
                 leftWorldRenderer.material.SetFloat("_clipped", 1);
                 leftWorldRenderer.material.SetFloat("_clipUVMinX", 0);
                 leftWorldRenderer.material.SetFloat("_clipUVMaxX", 0.5f);
@@ -577,11 +583,11 @@ public class BellaVanVRPlayerController : MonoBehaviour {
     void Update() {
         // Handle load failed
         if (AdMode) {
-            // In ad mode, if no first frame has arrived 5 s after play started, OnError fires with
-            // code 5. It fires again on every frame until the first frame arrives or playingMedia
-            // is cleared.
+            // In ad mode, if no first frame has arrived 5 s after play started, OnError fires once
+            // with code 5, and playingMedia is cleared until the next play.
             if ((Time.time - timeStartPlayStamp) > 5.0f && playingMedia && !videoFirstFrameReady) {
                 // Load timeout > 5s, trigger load failed
+                playingMedia = false;
                 if (OnError != null)
                     OnError(5, "Load Ad Timeout");
             }
@@ -732,8 +738,8 @@ public class BellaVanVRPlayerController : MonoBehaviour {
         if (movieTexturePlayerCtrl.GetDuration() != 0) {
             // The bar width is the screen width converted to millimetres (inches × 25.4), scaled
             // by progress. For example, 1080 px at 540 dpi gives 50.8 mm, and at half progress it
-            // is 25.4 mm. Screen.dpi of 0 would make this infinite.
-            progressBarActiveRect.sizeDelta = new Vector2((Screen.width / Screen.dpi * 25.4f) * CurrentVideoPosition / movieTexturePlayerCtrl.GetDuration(), progressBarActiveRect.sizeDelta.y);
+            // is 25.4 mm. A Screen.dpi of 0 (unknown) is taken as 96, the canvas scaler's fallback.
+            progressBarActiveRect.sizeDelta = new Vector2((Screen.width / (Screen.dpi > 0 ? Screen.dpi : 96) * 25.4f) * CurrentVideoPosition / movieTexturePlayerCtrl.GetDuration(), progressBarActiveRect.sizeDelta.y);
             playbackControls3DController.Progress = CurrentVideoPosition * 100 / movieTexturePlayerCtrl.GetDuration();
         }
         else {
@@ -744,7 +750,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
         // Duplicate (for ad)
         progressBarActiveRect = progressBarActiveAd.transform as RectTransform;
         if (movieTexturePlayerCtrl.GetDuration() != 0) {
-            progressBarActiveRect.sizeDelta = new Vector2((Screen.width / Screen.dpi * 25.4f) * CurrentVideoPosition / movieTexturePlayerCtrl.GetDuration(), progressBarActiveRect.sizeDelta.y);
+            progressBarActiveRect.sizeDelta = new Vector2((Screen.width / (Screen.dpi > 0 ? Screen.dpi : 96) * 25.4f) * CurrentVideoPosition / movieTexturePlayerCtrl.GetDuration(), progressBarActiveRect.sizeDelta.y);
             playbackControls3DController.Progress = CurrentVideoPosition * 100 / movieTexturePlayerCtrl.GetDuration();
         }
         else {
@@ -1092,7 +1098,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
                     bellavanAdNetworkInternal.requestTrackImpression("Bellavan", bellavanSrc);
                     LoadAndPlay(adContent.media.contentId, CardboardEnabled);
                 }
-                else if (bellavanAdNetworkInternal.vastController.videoUrl != null) {
+                else if (bellavanAdNetworkInternal.vastController != null && bellavanAdNetworkInternal.vastController.videoUrl != null) {
                     Logger.DebugLog("VRAd", "vastController.videoUrl => " + bellavanAdNetworkInternal.vastController.videoUrl);
 
                     bellavanAdNetworkInternal.vastController.isRunningVast = true;
@@ -1125,7 +1131,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
                     bellavanAdNetworkInternal.requestTrackImpression("Passback", "");
                     LoadAndPlay(adContent.media.contentId, CardboardEnabled);
                 }
-                else if (bellavanAdNetworkInternal.vastController.videoUrl != null) {
+                else if (bellavanAdNetworkInternal.vastController != null && bellavanAdNetworkInternal.vastController.videoUrl != null) {
                     Logger.DebugLog("VRAd", "vastController.videoUrl => " + bellavanAdNetworkInternal.vastController.videoUrl);
                     bellavanAdNetworkInternal.requestTrackImpression("Passback", "");
 
@@ -1888,6 +1894,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
         
         public void requestTrackImpression(string impressionType, string source) {
             // avoid running track impression multiple time
+            if (isAlreadyRequestTrackImpression) return;
             isAlreadyRequestTrackImpression = true;
 
             string postData;
@@ -1913,8 +1920,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
             float timer = 0f;
             bool isTimeout = false;
             float maxWaitingTime = 8f;
-            // The timer adds frame time but waits 0.25 s per loop, so it undercounts. The 8 s
-            // limit is reached only after many more real seconds.
+            // The timer adds the 0.25 s that each loop waits.
             while (!www.isDone) {
                 Logger.DebugLog("VRAd", "timer: " + timer);
                 if (timer > maxWaitingTime) {
@@ -1922,7 +1928,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
                     break;
                 }
 
-                timer += Time.deltaTime;
+                timer += 0.25f;
                 yield return new WaitForSeconds(0.25f);
             }
 
@@ -1958,7 +1964,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
                     break;
                 }
 
-                timer += Time.deltaTime;
+                timer += 0.5f;
                 yield return new WaitForSeconds(0.5f);
             }
 
@@ -2020,14 +2026,17 @@ public class BellaVanVRPlayerController : MonoBehaviour {
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = byteArray.Length;
+            if (isIncludeBellavanHeader) request.Headers["BellaVan-Params"] = getBellavanParamsString();
 
             using (Stream dataStream = request.GetRequestStream()) {
                 dataStream.Write(byteArray, 0, byteArray.Length);
             }
 
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            StreamReader sr = new StreamReader(response.GetResponseStream());
-            string strResult = sr.ReadToEnd();
+            string strResult;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse()) {
+                StreamReader sr = new StreamReader(response.GetResponseStream());
+                strResult = sr.ReadToEnd();
+            }
 
             string result = strResult.ToString();
 

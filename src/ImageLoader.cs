@@ -6,14 +6,16 @@ public class ImageLoader {
   public delegate void LoadedAction(Texture texture);
 
   /// <summary>
-  /// Run via StartCoroutine; the callback gets the texture once the request completes.
+  /// Run via StartCoroutine; the callback gets the texture once the request succeeds, and is not
+  /// called if it fails.
   /// </summary>
   public static IEnumerator LoadTexture(string url, LoadedAction callback) {
-    WWW www = new WWW(url);
-    yield return www;
+    using (WWW www = new WWW(url)) {
+      yield return www;
 
-    if (callback != null) {
-        callback(www.texture);
+      if (callback != null && string.IsNullOrEmpty(www.error)) {
+          callback(www.texture);
+      }
     }
   }
 }

@@ -38,6 +38,7 @@ public class AdTests : SceneTest
     [InlineData(4, "impressionType=BackupAd")]
     [InlineData(5, "impressionType=Passback")]
     [InlineData(6, "impressionType=Passback")]
+    [InlineData(8, "impressionType=BackupAd")]
     public void EachAdTypePlaysToCompletedAndPostsItsImpression(int adSpaceId, string impression)
     {
         Load(adSpaceId);
@@ -160,6 +161,12 @@ public class AdTests : SceneTest
         VastController empty = new VastController("http://" + Host + "/vast/empty.xml");
         Assert.Null(empty.videoUrl);
         Assert.Null(empty.impressionTrackingUrlList);
+        // The error tracker is collected even without a media file.
+        empty.RequestErrorTrack();
+        RunUntil(() => Hits("track/empty-error") > 0);
+        // A document that answers 404, directly or behind a wrapper, gives no media file either.
+        Assert.Null(new VastController("http://" + Host + "/vast/missing.xml").videoUrl);
+        Assert.Null(new VastController("http://" + Host + "/vast/dead-wrapper.xml").videoUrl);
     }
 
     [Fact]

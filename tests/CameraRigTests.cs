@@ -49,6 +49,12 @@ public class CameraRigTests : SceneTest
 
         // 2 in wide and 1 in high fit: each eye takes half the width and the full height.
         Assert.Equal(new Rect(0, 0, 0.5f, 1), rig.leftCamera.rect);
+
+        // An unknown density (0) leaves the size in inches unknown: nothing is capped either.
+        Screen.width = 1920;
+        Screen.dpi = 0;
+        Run(0.05f);
+        Assert.Equal(new Rect(0, 0, 0.5f, 1), rig.leftCamera.rect);
     }
 
     [Fact]

@@ -72,6 +72,10 @@ public class ControlsTests : SceneTest
         Assert.InRange(Position, 4000, 4100);
         Run(0.1f);
         Assert.Equal("00:04 | 00:08", p.ProgressText.text);
+        // The bar is sized in millimetres; an unknown density (0) is taken as 96 dpi: 508 mm in all.
+        Screen.dpi = 0;
+        Run(0.05f);
+        Assert.InRange(((RectTransform)p.progressBarActive.transform).sizeDelta.x, 508 * 0.5f, 508 * 0.55f);
         Assert.Equal(world.eulerAngles, p.leftWorld.transform.rotation.eulerAngles);
 
         Mouse(560, 500, true);

@@ -66,5 +66,13 @@ public class HelperTests : SceneTest
 
         Assert.Equal(600, loaded.width);
         Assert.Equal(300, loaded.height);
+
+        // A failed download hands on nothing, so the caller keeps its placeholder.
+        loaded = null;
+        new GameObject().AddComponent<EmptyScript>().StartCoroutine(
+            ImageLoader.LoadTexture("http://" + Host + "/media/missing.png", texture => loaded = texture));
+        RunUntil(() => Hits("media/missing.png") > 0);
+        Run(0.5f);
+        Assert.Null(loaded);
     }
 }

@@ -67,12 +67,28 @@ public class PlayerTests : SceneTest
         player = Play(105);
         RunUntil(() => events.FindAll(e => e == "ready").Count == 3);
         Assert.Equal(RenderingType.Video360Stereo, Player.renderingType);
+        Run(0.2f);
+        // Each eye gets its half of the side-by-side frame.
+        Assert.True(Player.rightWorld.activeSelf);
+        Assert.Equal(0.5f, Player.rightWorld.GetComponent<Renderer>().material.GetFloat("_offsetX"));
 
         player.Unload();
         Play(104);
         RunUntil(() => Player.renderingType == RenderingType.Image360Mono);
         Assert.False(Player.playbackControls3DController.ContentIsVideo);
         Assert.False(Player.playbackControls2D.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void APlaybackErrorUnloadsThePlayer()
+    {
+        Play(106);
+        RunUntil(() => events.Contains("unloaded"));
+        Run(0.1f);
+
+        Assert.Equal(new[] { "unloaded" }, events);
+        Assert.True(appCamera.activeSelf);
+        Assert.Empty(Object.FindObjectsOfType(typeof(BellaVanVRPlayerController)));
     }
 
     [Theory]

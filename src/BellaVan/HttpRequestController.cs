@@ -62,6 +62,7 @@ namespace BellaVan
                         default:
                             throw;
                     }
+                    resp.Close();
                 }
             }
 
@@ -86,15 +87,17 @@ namespace BellaVan
             req.Method = "POST";
             req.ContentType = "application/x-www-form-urlencoded";
             req.ContentLength = data.Length;
+            if (isIncludeBellavanHeader) req.Headers["BellaVan-Params"] = getBellavanParamsString();
             using (System.IO.Stream stream = req.GetRequestStream())
             {
                 stream.Write(data, 0, data.Length);
             }
-            // Unlike HttpGet, any HTTP error status comes back as a thrown WebException, and the
-            // response is never disposed.
-            var response = (HttpWebResponse) req.GetResponse();
-            var responseString = new StreamReader(response.GetResponseStream()).ReadToEnd();
-            return responseString.ToString();
+            // Unlike HttpGet, any HTTP error status comes back as a thrown WebException.
+            using (var response = (HttpWebResponse) req.GetResponse())
+            {
+                var responseString = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                return responseString.ToString();
+            }
         }
 
         private static Dictionary<string, string> getBellavanParamsDict()

@@ -116,9 +116,6 @@ namespace BellaVan
 		void OnBellaVanVRPlayerPlayerUnloaded()
 		{
 			Unload ();
-			if (OnUnloaded != null) {
-				OnUnloaded ();
-			}
 		}
 
 		void OnBellaVanVRPlayerError(int errorCode, string errorMessage)
@@ -126,9 +123,6 @@ namespace BellaVan
 			// Failed is set before Unload so listeners already see it.
 			ChangeAdStatus (AdState.Failed);
 			Unload ();
-			if (OnUnloaded != null) {
-				OnUnloaded ();
-			}
 		}
 
 		public bool IsLoading()

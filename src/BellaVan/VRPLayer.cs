@@ -113,21 +113,19 @@ namespace BellaVan
 
         void OnBellaVanVRPlayerPlayerUnloaded()
         {
-            // Unload already raises OnUnloaded, so listeners get it twice on this path.
+            // Unload raises OnUnloaded.
             Unload();
-
-            // Raise the OnUnloaded event
-            if (OnUnloaded != null) OnUnloaded();
         }
 
         /// <summary>
-        /// On error only the event is raised; the player is not unloaded and the hidden scene stays
-        /// hidden.
+        /// A playback error (code 0) unloads the player. A load error leaves it to the controller's
+        /// alert, whose close unloads; only the event is raised here.
         /// </summary>
         void OnBellaVanVRPlayerError(int errorCode, string errorMessage)
         {
-            // Raise the OnUnloaded event
-            if (OnUnloaded != null) OnUnloaded();
+            // Raise the OnUnloaded event, through Unload on a playback error
+            if (errorCode == 0) Unload();
+            else if (OnUnloaded != null) OnUnloaded();
         }
     }
 }

@@ -22,8 +22,8 @@ namespace BellaVan
             Logger.DebugLog("VRAd", "VastController->vastUrl: " + vastUrl);
             String vastResponeStr = LoadVast(vastUrl);
             XmlDocument xmlDoc = GetXmlDocVastRedirectAdTagURI(vastResponeStr);
-            // If no MediaFile is found, LoadVastAd returns early and leaves the tracking lists
-            // null, so calling any Request*Track afterwards throws.
+            // If no MediaFile is found, LoadVastAd returns early with only the error tracking list
+            // collected, so calling any other Request*Track afterwards throws.
             LoadVastAd(xmlDoc);
         }
         public string type { get; set; }
@@ -54,7 +54,8 @@ namespace BellaVan
             XmlDocument xmlDoc = new XmlDocument();
             // A null resolver keeps external DTDs and entities from being fetched while parsing.
             xmlDoc.XmlResolver = null;
-            xmlDoc.LoadXml(vastResponeStr);
+            // A null response (404 or 500) leaves the document empty, so no MediaFile is found.
+            if (vastResponeStr != null) xmlDoc.LoadXml(vastResponeStr);
 
             // Caps how many wrappers are followed, so a chain of VASTAdTagURIs that loops cannot
             // spin forever; after 5 hops the last document is used as is.
@@ -62,9 +63,10 @@ namespace BellaVan
             int wrapperDepth = 0;
             string vastUrl;
             while (wrapperDepth < maxWrapperDepth && null != (vastUrl = GetVASTAdTagURIFromXMLDoc(xmlDoc))){
-                // If a wrapper URL returns 404 or 500, LoadVast yields null and LoadXml throws on
-                // it.
-                xmlDoc.LoadXml(LoadVast(vastUrl));
+                // If a wrapper URL returns 404 or 500, LoadVast yields null and the chain ends at
+                // this wrapper, which has no MediaFile.
+                if (null == (vastResponeStr = LoadVast(vastUrl))) break;
+                xmlDoc.LoadXml(vastResponeStr);
                 wrapperDepth++;
             }
             return xmlDoc;
@@ -73,6 +75,8 @@ namespace BellaVan
         public void LoadVastAd(XmlDocument xmlDoc)
         {
             videoUrl = GetVideoUrlFromXMLDoc(xmlDoc);
+            // Each XPath may match nothing, which gives an empty array rather than null.
+            errorTrackingUrlList = GetTrackingUrlListFromXPathXMLDoc(xmlDoc, "//Error");
             if (videoUrl == null)
             {
                 Logger.DebugLog("VRAd", "Can't find video url from VAST");
@@ -80,8 +84,6 @@ namespace BellaVan
             }
             Logger.DebugLog("VRAd", "videoUrl: " + videoUrl);
 
-            // Each XPath may match nothing, which gives an empty array rather than null.
-            errorTrackingUrlList = GetTrackingUrlListFromXPathXMLDoc(xmlDoc, "//Error");
             impressionTrackingUrlList = GetTrackingUrlListFromXPathXMLDoc(xmlDoc, "//Impression");
             firstQuartileTrackingUrlList = GetTrackingUrlListFromXPathXMLDoc(xmlDoc, "//Tracking[@event='firstQuartile']");
             midpointTrackingUrlList = GetTrackingUrlListFromXPathXMLDoc(xmlDoc, "//Tracking[@event='midpoint']");
@@ -154,14 +156,22 @@ namespace BellaVan
 
         private void FinishWebRequest(IAsyncResult result)
         {
-            // EndGetResponse runs on a thread-pool callback, so an HTTP error thrown there escapes
-            // both catch blocks.
-            HttpWebResponse resp = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse;
+            // EndGetResponse runs on a thread-pool callback, so an HTTP error thrown there is
+            // caught here; the response is closed unread.
+            try
+            {
+                using (HttpWebResponse resp = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse) { }
+            }
+            catch (WebException webException)
+            {
+                Logger.DebugLog("VRAd", webException.Message);
+            }
         }
 
         private void RequestTrackfromUrlList(string[] urlList)
         {
-            // urlList must not be null; see the early return in LoadVastAd.
+            // urlList must not be null; see the early return in LoadVastAd, before which only
+            // the error list is collected.
             Logger.DebugLog("VRAd", "urlList.Length: " + urlList.Length);
             int i = 1;
             foreach (string url in urlList)

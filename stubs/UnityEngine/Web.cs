@@ -16,7 +16,7 @@ namespace UnityEngine
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task request;
@@ -53,6 +53,9 @@ namespace UnityEngine
         public string error { get { return isDone ? failure : ""; } }
         public string text { get { return isDone ? Encoding.UTF8.GetString(bytes) : ""; } }
         public Texture2D texture { get { return Texture2D.FromPng(isDone ? bytes : null); } }
+
+        /// <summary>The engine frees the request here; the stand-in holds nothing once the fetch is done.</summary>
+        public void Dispose() { }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
     }
