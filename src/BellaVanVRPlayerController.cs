@@ -734,12 +734,14 @@ public class BellaVanVRPlayerController : MonoBehaviour {
             playbackControls3DController.Playing = false;
         }
 
+        // A Screen.dpi of 0 (unknown) is taken as 96, the canvas scaler's fallback.
+        float screenDpi = Screen.dpi > 0 ? Screen.dpi : 96;
         RectTransform progressBarActiveRect = progressBarActive.transform as RectTransform;
         if (movieTexturePlayerCtrl.GetDuration() != 0) {
             // The bar width is the screen width converted to millimetres (inches × 25.4), scaled
             // by progress. For example, 1080 px at 540 dpi gives 50.8 mm, and at half progress it
-            // is 25.4 mm. A Screen.dpi of 0 (unknown) is taken as 96, the canvas scaler's fallback.
-            progressBarActiveRect.sizeDelta = new Vector2((Screen.width / (Screen.dpi > 0 ? Screen.dpi : 96) * 25.4f) * CurrentVideoPosition / movieTexturePlayerCtrl.GetDuration(), progressBarActiveRect.sizeDelta.y);
+            // is 25.4 mm.
+            progressBarActiveRect.sizeDelta = new Vector2((Screen.width / screenDpi * 25.4f) * CurrentVideoPosition / movieTexturePlayerCtrl.GetDuration(), progressBarActiveRect.sizeDelta.y);
             playbackControls3DController.Progress = CurrentVideoPosition * 100 / movieTexturePlayerCtrl.GetDuration();
         }
         else {
@@ -750,7 +752,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
         // Duplicate (for ad)
         progressBarActiveRect = progressBarActiveAd.transform as RectTransform;
         if (movieTexturePlayerCtrl.GetDuration() != 0) {
-            progressBarActiveRect.sizeDelta = new Vector2((Screen.width / (Screen.dpi > 0 ? Screen.dpi : 96) * 25.4f) * CurrentVideoPosition / movieTexturePlayerCtrl.GetDuration(), progressBarActiveRect.sizeDelta.y);
+            progressBarActiveRect.sizeDelta = new Vector2((Screen.width / screenDpi * 25.4f) * CurrentVideoPosition / movieTexturePlayerCtrl.GetDuration(), progressBarActiveRect.sizeDelta.y);
             playbackControls3DController.Progress = CurrentVideoPosition * 100 / movieTexturePlayerCtrl.GetDuration();
         }
         else {
