@@ -91,7 +91,7 @@ namespace SimpleJSON {
 
         public override void Serialize(BinaryWriter aWriter) {
             // An array marker, the item count, then each item's own serialized form.
-            aWriter.Write((byte)1);
+            aWriter.Write((byte)JSONBinaryTag.Array);
             aWriter.Write(_list.Count);
             foreach (JSONNode item in _list) {
                 item.Serialize(aWriter);

@@ -157,7 +157,7 @@ namespace SimpleJSON {
         public override void Serialize(BinaryWriter aWriter) {
             // A one-byte object marker comes first, then the entry count, then each key followed
             // by its value's own serialized form.
-            aWriter.Write((byte)2);
+            aWriter.Write((byte)JSONBinaryTag.Class);
             aWriter.Write(_nodeDict.Count);
             foreach (string key in _nodeDict.Keys) {
                 aWriter.Write(key);

@@ -85,31 +85,31 @@ namespace SimpleJSON {
             // only.
             switch (Tag) {
                 case JSONBinaryTag.Null:
-                    aWriter.Write((byte)9);
+                    aWriter.Write((byte)JSONBinaryTag.Null);
                     break;
                 case JSONBinaryTag.LongValue:
-                    aWriter.Write((byte)8);
+                    aWriter.Write((byte)JSONBinaryTag.LongValue);
                     aWriter.Write(AsLong);
                     break;
                 case JSONBinaryTag.IntValue:
-                    aWriter.Write((byte)4);
+                    aWriter.Write((byte)JSONBinaryTag.IntValue);
                     aWriter.Write(AsInt);
                     break;
                 case JSONBinaryTag.FloatValue:
-                    aWriter.Write((byte)7);
+                    aWriter.Write((byte)JSONBinaryTag.FloatValue);
                     aWriter.Write(AsFloat);
                     break;
                 case JSONBinaryTag.DoubleValue:
-                    aWriter.Write((byte)5);
+                    aWriter.Write((byte)JSONBinaryTag.DoubleValue);
                     aWriter.Write(AsDouble);
                     break;
                 case JSONBinaryTag.BoolValue:
-                    aWriter.Write((byte)6);
+                    aWriter.Write((byte)JSONBinaryTag.BoolValue);
                     aWriter.Write(AsBool);
                     break;
                 // Value and any other tag are written as strings.
                 default:
-                    aWriter.Write((byte)3);
+                    aWriter.Write((byte)JSONBinaryTag.Value);
                     aWriter.Write(_data);
                     break;
             }
