@@ -12,8 +12,8 @@ namespace BellaVan
     {
         public AdEndCardCTA (JSONNode jNode)
         {
-            this.text = (string) jNode ["text"];
-            this.action = (string) jNode ["action"];
+            this.text = jNode ["text"];
+            this.action = jNode ["action"];
         }
         public string text { get; set; }
         public string action { get; set; }

@@ -12,9 +12,9 @@ namespace BellaVan
     {
         public AdMedia (JSONNode jNode)
         {
-            this.url = (string)jNode["url"];
+            this.url = jNode["url"];
             this.contentId = jNode["contentId"].AsInt;
-            this.source = (string)jNode["source"];
+            this.source = jNode["source"];
         }
 
         public string url { get; set; }

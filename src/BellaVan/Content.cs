@@ -12,10 +12,10 @@ namespace BellaVan
         public Content(String str)
         {
             JSONNode content      = JSON.Parse(str);
-            this.title              = (string)content["title"];
-            this.description        = (string)content["description"];
+            this.title              = content["title"];
+            this.description        = content["description"];
             this.fov                = content["fov"].AsInt;
-            this.mediaRenderingType = (string)content["mediaRenderingType"];
+            this.mediaRenderingType = content["mediaRenderingType"];
             this.duration           = content["duration"].AsFloat;
             this.loop               = content["loop"].AsBool;
 
@@ -48,13 +48,13 @@ namespace BellaVan
         /// width, height and fps default to 0 when their keys are missing.
         /// </summary>
         public ContentMedia(SimpleJSON.JSONNode jNode) {
-          this.quality    = (string)jNode["quality"];
+          this.quality    = jNode["quality"];
           this.width      = jNode["width"].AsInt;
           this.height     = jNode["height"].AsInt;
-          this.filetype   = (string)jNode["filetype"];
+          this.filetype   = jNode["filetype"];
           this.fps        = jNode["fps"].AsInt;
-          this.video      = (string)jNode["video"];
-          this.audio      = (string)jNode["audio"];
+          this.video      = jNode["video"];
+          this.audio      = jNode["audio"];
         }
 
         public string quality { get; set; }

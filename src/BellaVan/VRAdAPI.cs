@@ -70,8 +70,8 @@ namespace BellaVan
         /// cta is always built, even when "cta" is absent.
         /// </summary>
         public AdEndCard(SimpleJSON.JSONNode jNode) {
-          this.img              = (string)jNode["img"];
-          this.notificationText = (string)jNode["notificationText"];
+          this.img              = jNode["img"];
+          this.notificationText = jNode["notificationText"];
           this.cta              = new AdEndCardCTA(jNode["cta"]);
         }
 
