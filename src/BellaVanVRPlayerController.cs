@@ -729,7 +729,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
         }
         else {
             btnPlay.gameObject.SetActive(true);
-            btnPlayBig.gameObject.SetActive(true && videoFirstFrameReady);
+            btnPlayBig.gameObject.SetActive(videoFirstFrameReady);
             btnPause.gameObject.SetActive(false);
             playbackControls3DController.Playing = false;
         }
@@ -1457,7 +1457,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
             if (VRUtils.isNativeVR()) {
                 // VR Device doesn't need to enable cardboard mode
                 bellavanVRCam.VRModeEnabled = false;
-                playbackControls3DController.Visible = true && (!isEndCardShown);
+                playbackControls3DController.Visible = !isEndCardShown;
             }
             else {
                 bellavanVRCam.VRModeEnabled = value;
@@ -1907,8 +1907,8 @@ public class BellaVanVRPlayerController : MonoBehaviour {
                 postData = "impressionType=" + impressionType;
             }
 
-            // Check if it was sent to master server
-            string resultContensIm = HttpRequestController.HttpPost(apiBaseUrl + "im/" + adSpaceId, postData, false);
+            // Send the impression to the master server
+            HttpRequestController.HttpPost(apiBaseUrl + "im/" + adSpaceId, postData, false);
         }
         public delegate void LoadAction();
         public delegate void ErrorAction(int errorCode, string errorMessage);
@@ -1988,8 +1988,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
         }
 
         public static string HttpGet(String url) {
-            string result = HttpGet(url, false);
-            return result;
+            return HttpGet(url, false);
         }
 
         public static string HttpGet(String url, bool isIncludeBellavanHeader) {     
@@ -2040,9 +2039,7 @@ public class BellaVanVRPlayerController : MonoBehaviour {
                 strResult = sr.ReadToEnd();
             }
 
-            string result = strResult.ToString();
-
-            return result;
+            return strResult;
         }
 
         private static Dictionary<string, string> getBellavanParamsDict() {

@@ -550,8 +550,6 @@ public class PlaybackControls3DController : MonoBehaviour {
     
     bool isInVRMode()
     {
-        {
-            return VRUtils.isNativeVR() || CardboardEnabled;
-        }
+        return VRUtils.isNativeVR() || CardboardEnabled;
     }
 }

@@ -139,8 +139,7 @@ public class VRPlayerCommon
         // Requires a prefab named "BellaVanVRPlayerPrefab" under a Resources folder with a
         // BellaVanVRPlayerController component, or the result is null.
         gameObjectInstance = UnityEngine.Object.Instantiate(Resources.Load("BellaVanVRPlayerPrefab", typeof(GameObject))) as GameObject;
-        BellaVanVRPlayerController scriptString = gameObjectInstance.GetComponent("BellaVanVRPlayerController") as BellaVanVRPlayerController;
-        return scriptString;
+        return gameObjectInstance.GetComponent("BellaVanVRPlayerController") as BellaVanVRPlayerController;
     }
 
     protected void destroyPrefab()

@@ -95,8 +95,7 @@ namespace BellaVan
             // Unlike HttpGet, any HTTP error status comes back as a thrown WebException.
             using (var response = (HttpWebResponse) req.GetResponse())
             {
-                var responseString = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                return responseString.ToString();
+                return new StreamReader(response.GetResponseStream()).ReadToEnd();
             }
         }
 
