@@ -80,11 +80,11 @@ public class BellaVanCameraController : MonoBehaviour
 					logoAd.transform.localPosition = new Vector3 (0, logoAd.transform.localPosition.y, logoAd.transform.localPosition.z);
 				}
 				
-				float clcdpi = Screen.dpi;
+				float dpi = Screen.dpi;
 				// Converts pixels to inches via Screen.dpi. A dpi of 0 (unknown) gives sizes of 0,
 				// so the caps below do not apply.
-				float screenWidth = clcdpi > 0 ? width / clcdpi : 0;
-				float screenHeight = clcdpi > 0 ? height / clcdpi : 0;
+				float screenWidth = dpi > 0 ? width / dpi : 0;
+				float screenHeight = dpi > 0 ? height / dpi : 0;
 				float currentXRect = 0.5f;
 				// Limits the combined stereo area to 4.1 inches wide. Example: 1920 px at 400 dpi
 				// is 4.8 in, so currentXRect = 4.1/4.8/2 ≈ 0.427 per eye.
@@ -146,16 +146,15 @@ public class BellaVanCameraController : MonoBehaviour
 	void SetVanishingPoint(Camera cam, Vector2 perspectiveOffset)
 	{
 		Matrix4x4 ogProjection = cam.projectionMatrix;
-		// Since m00 = 2·near/(right−left), this recovers the full near-plane width, despite the
-		// name halfWidth.
-		var halfWidth = 2.0f * cam.nearClipPlane / ogProjection.m00;
-		var halfHeight = 2.0f * cam.nearClipPlane / ogProjection.m11;
+		// Since m00 = 2·near/(right−left), this recovers the full near-plane width.
+		var frustumWidth = 2.0f * cam.nearClipPlane / ogProjection.m00;
+		var frustumHeight = 2.0f * cam.nearClipPlane / ogProjection.m11;
 		// Shifts the frustum sideways by the offset while keeping its size, which moves the
 		// vanishing point.
-		var l = -halfWidth / 2.0f - perspectiveOffset.x;
-		var r = l + halfWidth;
-		var b = -halfHeight / 2.0f - perspectiveOffset.y;
-		var t = b + halfHeight;
+		var l = -frustumWidth / 2.0f - perspectiveOffset.x;
+		var r = l + frustumWidth;
+		var b = -frustumHeight / 2.0f - perspectiveOffset.y;
+		var t = b + frustumHeight;
 		
 		cam.projectionMatrix = PerspectiveOffCenter(l, r, b, t, cam.nearClipPlane, cam.farClipPlane);
 	}
