@@ -706,14 +706,15 @@ public class BellaVanVRPlayerController : MonoBehaviour {
             }
         }
 
-        // Auto hide retical when look down (news reported vertigo triggered by retical)
-        var shouldHie = ((headPoseAngles.x >= 10 && headPoseAngles.x <= 60) || (headPoseAngles.x <= 350 && headPoseAngles.x >= 305));
+        // Auto hide retical unless looking down or up at the bars, or at the end card (news
+        // reported vertigo triggered by retical)
+        var shouldShowRetical = ((headPoseAngles.x >= 10 && headPoseAngles.x <= 60) || (headPoseAngles.x <= 350 && headPoseAngles.x >= 305));
         if (BellaVan.RenderingTypeExtensions.IsIn2DMode(renderingType))
-            shouldHie = ((headPoseAngles.x >= 3 && headPoseAngles.x <= 60) || (headPoseAngles.x <= 350 && headPoseAngles.x >= 305));
+            shouldShowRetical = ((headPoseAngles.x >= 3 && headPoseAngles.x <= 60) || (headPoseAngles.x <= 350 && headPoseAngles.x >= 305));
         if (isEndCardShown)
-            shouldHie = true;
+            shouldShowRetical = true;
 
-        if (shouldHie && isInVRMode()) {
+        if (shouldShowRetical && isInVRMode()) {
             FadeInRetical();
         }
         else {
