@@ -60,9 +60,9 @@ public class PlaybackControls3DController : MonoBehaviour {
     public event ClickAction OnSkipClicked;
     public event SeekAction OnSeekClicked;
     #region Seek state
-    bool isSeekBarStarring = false;
-    float seekBarStarringXPos = 0;
-    float seekBarStarringStartTime = 0;
+    bool isSeekBarStaring = false;
+    float seekBarStaringXPos = 0;
+    float seekBarStaringStartTime = 0;
     float seekBarWidth = 0;
     bool seekClicked = false;
     #endregion
@@ -242,27 +242,27 @@ public class PlaybackControls3DController : MonoBehaviour {
         if (seekBarCollider.Raycast(ray, out hitInfo, 10000)) {
             if (!seekClicked) {
                 Vector3 localPoint = transform.InverseTransformPoint(hitInfo.point);
-                // if this is the first time seek bar is starred, set start seek time and x pos
+                // if this is the first time seek bar is stared at, set start seek time and x pos
                 // if user look at different point of the seek bar that is outside of the tolerance range,
                 // restart the counting
-                if (isSeekBarStarring) {
+                if (isSeekBarStaring) {
                    // Tolerance is 5% of the bar width. With width 2, drifting more than 0.1 along
                    // x restarts the one-second dwell at the new point.
-                   if (Mathf.Abs(localPoint.x - seekBarStarringXPos) > seekBarWidth/20)
+                   if (Mathf.Abs(localPoint.x - seekBarStaringXPos) > seekBarWidth/20)
                     {
-                        seekBarStarringStartTime = Time.time;
-                        seekBarStarringXPos = localPoint.x;
+                        seekBarStaringStartTime = Time.time;
+                        seekBarStaringXPos = localPoint.x;
                         // reset reticle progress
                         reticleCircularProgress.GetComponent<Renderer>().material.SetFloat("_Cutoff", 0);
                         reticleCircularProgressOculus.GetComponent<Renderer>().material.SetFloat("_Cutoff", 0);
                     }
-                    float currentStarringTime = Time.time - seekBarStarringStartTime;
+                    float currentStaringTime = Time.time - seekBarStaringStartTime;
                     // The cutoff equals the seconds spent staring. The reticle fills at 1, which
                     // is the same moment the seek fires below.
-                    reticleCircularProgress.GetComponent<Renderer>().material.SetFloat("_Cutoff", currentStarringTime);
-                    reticleCircularProgressOculus.GetComponent<Renderer>().material.SetFloat("_Cutoff", currentStarringTime);
+                    reticleCircularProgress.GetComponent<Renderer>().material.SetFloat("_Cutoff", currentStaringTime);
+                    reticleCircularProgressOculus.GetComponent<Renderer>().material.SetFloat("_Cutoff", currentStaringTime);
                                         
-                    if (currentStarringTime >= 1)
+                    if (currentStaringTime >= 1)
                     {
                         if (OnSeekClicked != null)
                         {
@@ -275,9 +275,9 @@ public class PlaybackControls3DController : MonoBehaviour {
                         seekClicked = true;
                     }
                 } else { 
-                    seekBarStarringStartTime = Time.time;
-                    seekBarStarringXPos = localPoint.x;
-                    isSeekBarStarring = true;
+                    seekBarStaringStartTime = Time.time;
+                    seekBarStaringXPos = localPoint.x;
+                    isSeekBarStaring = true;
                     // reset reticle progress
                     reticleCircularProgress.GetComponent<Renderer>().material.SetFloat("_Cutoff", 0);
                     reticleCircularProgressOculus.GetComponent<Renderer>().material.SetFloat("_Cutoff", 0);
@@ -287,7 +287,7 @@ public class PlaybackControls3DController : MonoBehaviour {
             // Looking away cancels any partial dwell and empties both reticles. The next hit
             // starts the count from zero.
             seekClicked = false;
-            isSeekBarStarring = false;
+            isSeekBarStaring = false;
             reticleCircularProgress.GetComponent<Renderer>().material.SetFloat("_Cutoff", 0);
             reticleCircularProgressOculus.GetComponent<Renderer>().material.SetFloat("_Cutoff", 0);
         }

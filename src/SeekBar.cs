@@ -8,9 +8,11 @@ public class SeekBar : MonoBehaviour
 {
     // callback while user performs dragging actions
     public delegate void DragAction (float percent);
-    public event DragAction OnDragged;    // callback when user complete seeking
-    public delegate void SeekAction (float percet);
-    public event SeekAction OnSeeked;    // mouse down flag
+    public event DragAction OnDragged;
+    // callback when user complete seeking
+    public delegate void SeekAction (float percent);
+    public event SeekAction OnSeeked;
+    // mouse down flag
     private bool mouseDown = false;
 
     public bool Seekable = true;

@@ -20,8 +20,8 @@ namespace BellaVan
         public VastController(string vastUrl)
         {
             Logger.DebugLog("VRAd", "VastController->vastUrl: " + vastUrl);
-            String vastResponeStr = LoadVast(vastUrl);
-            XmlDocument xmlDoc = GetXmlDocVastRedirectAdTagURI(vastResponeStr);
+            String vastResponseStr = LoadVast(vastUrl);
+            XmlDocument xmlDoc = GetXmlDocVastRedirectAdTagURI(vastResponseStr);
             // If no MediaFile is found, LoadVastAd returns early with only the error tracking list
             // collected, so calling any other Request*Track afterwards throws.
             LoadVastAd(xmlDoc);
@@ -44,18 +44,18 @@ namespace BellaVan
 
         public String LoadVast(String vastUrl)
         {
-            string vastResponeStr = HttpRequestController.HttpGet(vastUrl);
-            Logger.DebugLog("VRAd", "VastController->vastResponeStr: " + vastResponeStr);
-            return vastResponeStr;
+            string vastResponseStr = HttpRequestController.HttpGet(vastUrl);
+            Logger.DebugLog("VRAd", "VastController->vastResponseStr: " + vastResponseStr);
+            return vastResponseStr;
         }
 
-        public XmlDocument GetXmlDocVastRedirectAdTagURI(String vastResponeStr)
+        public XmlDocument GetXmlDocVastRedirectAdTagURI(String vastResponseStr)
         {
             XmlDocument xmlDoc = new XmlDocument();
             // A null resolver keeps external DTDs and entities from being fetched while parsing.
             xmlDoc.XmlResolver = null;
             // A null response (404 or 500) leaves the document empty, so no MediaFile is found.
-            if (vastResponeStr != null) xmlDoc.LoadXml(vastResponeStr);
+            if (vastResponseStr != null) xmlDoc.LoadXml(vastResponseStr);
 
             // Caps how many wrappers are followed, so a chain of VASTAdTagURIs that loops cannot
             // spin forever; after 5 hops the last document is used as is.
@@ -65,8 +65,8 @@ namespace BellaVan
             while (wrapperDepth < maxWrapperDepth && null != (vastUrl = GetVASTAdTagURIFromXMLDoc(xmlDoc))){
                 // If a wrapper URL returns 404 or 500, LoadVast yields null and the chain ends at
                 // this wrapper, which has no MediaFile.
-                if (null == (vastResponeStr = LoadVast(vastUrl))) break;
-                xmlDoc.LoadXml(vastResponeStr);
+                if (null == (vastResponseStr = LoadVast(vastUrl))) break;
+                xmlDoc.LoadXml(vastResponseStr);
                 wrapperDepth++;
             }
             return xmlDoc;
